@@ -814,6 +814,7 @@ public class Main : MonoBehaviour
         Destroy(mPlayer.gameObject);
         Choose.SetActive(false);
         mNetworker.ConnectToServer();
+        StartCoroutine("CheckConnected", 0.25f);
         Spawn();
         StartCoroutine(ChatLeSpam());
     }
