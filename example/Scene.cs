@@ -152,7 +152,7 @@ public class Scene
 		// The world
 		Box("Ground", root, new Vector3(0, -0.5f, 0), new Vector3(600, 1, 600));
 		m.SpawnPoints = new[] { Make("Spawn0", root, Vector3.zero), Make("Spawn1", root, new Vector3(3, 0, 0)) };
-		Wall = Box("Wall", root, new Vector3(0, 1, 30), new Vector3(20, 2, 1)).transform;
+		Wall = Box("Wall", root, new Vector3(0, 1, 60), new Vector3(20, 2, 1)).transform;
 		Props = new Fallout[3];
 		for (int i = 0; i < 3; i++)
 		{
@@ -257,11 +257,11 @@ public class Scene
 		}
 		else
 		{
-			body.drag = 0.5f;
-			body.angularDrag = 3;
+			body.drag = 3;
+			body.angularDrag = 5;
 			Car car = v.gameObject.AddComponent<Car>();
 			float w = type == Vehicle.VehicleType.Bike ? 0.05f : 0.25f;
-			BoxCollider shell = Box("Body", v, new Vector3(0, 0.15f, 0), new Vector3(2 * w, 0.25f, 1));
+			BoxCollider shell = Box("Body", v, new Vector3(0, 0.05f, 0), new Vector3(2 * w, 0.25f, 1));
 			shell.gameObject.layer = 30;
 			car.layerMask = 30;
 			car.mRenderer = shell.gameObject.AddComponent<Renderer>();
@@ -280,10 +280,8 @@ public class Scene
 			car.cSteer = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 0.4f));
 			car.cSlip = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1));
 			car.SuspensionLength = 0.3f;
-			car.Acceleration = 5;
-			car.MaxAcceleration = 10;
-			car.MaxAccelerationVelocity = 10;
-			car.Torque = 3;
+			car.SuspensionForce = 12;
+			car.Acceleration = 10;
 			car.SlipMax = 0.3f;
 			car.SlipMaxMax = 0.6f;
 			car.SkidFxMin = 0.3f;

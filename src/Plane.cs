@@ -9,9 +9,9 @@ public class Plane : MonoBehaviour
 	[HideInInspector] public int OnA;
 	[HideInInspector] public Vector2 InputAxis;
 	public float Thrust = 20;
-	public float Lift = 0.6f;
-	public float PitchTorque = 2;
-	public float RollTorque = 2;
+	public float Lift = 1;
+	public float PitchTorque = 4;
+	public float RollTorque = 4;
 
 	float Throttle;
 	Rigidbody mRigidbody;

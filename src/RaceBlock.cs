@@ -8,7 +8,7 @@ using System.Collections;
 public class RaceBlock : MonoBehaviour
 {
 	public Vector3 Offset = new Vector3 (0, -3, 0);
-	public float Delay = 5;
+	public float Delay = 3;
 	Vector3 Begin;
 
 	void Awake ()

@@ -78,7 +78,7 @@ namespace UnityEngine
 		{
 			MemoryStream png = new MemoryStream();
 			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-			Chunk(png, "IHDR", BigEndian(width, height, 0x08060000), 13);
+			Chunk(png, "IHDR", BigEndian(width, height, 0x08060000, 0), 13);
 			MemoryStream raw = new MemoryStream();
 			using (ZLibStream z = new ZLibStream(raw, CompressionLevel.Optimal, true))
 				for (int y = 0; y < height; y++)
