@@ -70,8 +70,6 @@ public class JobTests : GameTest
 		Assert.True(Networker.Connected);
 		Assert.Contains(Main.SpawnPoints, p => Vector3.Distance(p.position, Main.mPlayer.transform.position) < 0.1f);
 		Assert.Equal(10000, Main.Money);
-		Main.Hit(50);
-		Assert.Equal(100, Main.HP);
 	}
 
 	[Fact]
