@@ -67,6 +67,17 @@ public class GameTest : IDisposable
 			Run(Scene.Do(line));
 	}
 
+	/// <summary>What the game prints while it plays the lines.</summary>
+	protected string Printed(params string[] lines)
+	{
+		StringWriter output = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(output);
+		Play(lines);
+		Console.SetOut(console);
+		return output.ToString();
+	}
+
 	protected void Say(string text) => Play("press EnterChat", "type " + text, "wait 0.1");
 
 	protected void Run(float seconds)

@@ -507,27 +507,19 @@ public class JobTests : GameTest
 	public void LinksOpenTheirAddresses()
 	{
 		Start();
-		StringWriter output = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(output);
-		Play("press OnFollow", "press OnRate");
-		Console.SetOut(console);
-		Assert.Contains("OpenURL https://twitter.com/exampledev", output.ToString());
-		Assert.Contains("OpenURL market://details?id=com.example.freeroamcity", output.ToString());
+		string printed = Printed("press OnFollow", "press OnRate");
+		Assert.Contains("OpenURL https://twitter.com/exampledev", printed);
+		Assert.Contains("OpenURL market://details?id=com.example.freeroamcity", printed);
 	}
 
 	[Fact]
 	public void ShareWritesThePngAndSendsTheIntent()
 	{
 		Start();
-		StringWriter output = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(output);
-		Play("press OnShare", "wait 0.1");
-		Console.SetOut(console);
+		string printed = Printed("press OnShare", "wait 0.1");
 		string png = Path.Combine(Data, "FreeRoamCity", "Share.png");
 		Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(png).Take(4));
-		Assert.Contains("startActivity(android.content.Intent[setAction(ACTION_SEND), putExtra(EXTRA_STREAM, android.net.Uri.parse(file://" + png, output.ToString());
+		Assert.Contains("startActivity(android.content.Intent[setAction(ACTION_SEND), putExtra(EXTRA_STREAM, android.net.Uri.parse(file://" + png, printed);
 	}
 
 	[Fact]
