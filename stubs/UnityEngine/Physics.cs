@@ -78,7 +78,7 @@ namespace UnityEngine
 
 	public struct ContactPoint
 	{
-		public Vector3 point, normal;
+		public Vector3 point;
 	}
 
 	public class Collision
@@ -86,7 +86,6 @@ namespace UnityEngine
 		public Vector3 impulse;
 		public ContactPoint[] contacts;
 		public GameObject gameObject;
-		public Collider collider;
 	}
 
 	public struct RaycastHit
@@ -167,18 +166,17 @@ namespace UnityEngine
 			for (int k = 0; k < 3; k++)
 				point[k] = (Math.Max(cmin[k], omin[k]) + Math.Min(cmax[k], omax[k])) / 2;
 			string message = first ? "OnCollisionEnter" : "OnCollisionStay";
-			Send(c, o, message, impulse, point, n);
-			Send(o, c, message, impulse, point, -n);
+			Send(c, o, message, impulse, point);
+			Send(o, c, message, impulse, point);
 		}
 
-		static void Send(Collider self, Collider other, string message, Vector3 impulse, Vector3 point, Vector3 normal)
+		static void Send(Collider self, Collider other, string message, Vector3 impulse, Vector3 point)
 		{
 			Collision col = new Collision
 			{
 				impulse = impulse,
-				contacts = new[] { new ContactPoint { point = point, normal = normal } },
-				gameObject = (other.attachedRigidbody ? other.attachedRigidbody.gameObject : other.gameObject),
-				collider = other
+				contacts = new[] { new ContactPoint { point = point } },
+				gameObject = other.attachedRigidbody ? other.attachedRigidbody.gameObject : other.gameObject
 			};
 			Host.Send(self.gameObject, message, col);
 			Rigidbody body = self.attachedRigidbody;
