@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -17,6 +18,7 @@ public class GameTest : IDisposable
 	protected GameServer Server;
 	protected readonly string Data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid());
 	bool realTime;
+	Stopwatch clock;
 
 	/// <summary>Starts the game as a new launch would, with Main's static fields as they begin.</summary>
 	protected void Start(int port = 0)
@@ -30,6 +32,7 @@ public class GameTest : IDisposable
 		UIRotate.ScopedIn = false;
 		JoyStick.InputAxis = Vector2.zero;
 		Scene = new Scene("127.0.0.1", port == 0 ? FreePort() : port, Data);
+		clock = Stopwatch.StartNew();
 		Run(0.1f);
 	}
 
@@ -85,8 +88,9 @@ public class GameTest : IDisposable
 		for (float t = 0; t < seconds - 0.001f; t += Host.FixedStep)
 		{
 			Host.Frame(Host.FixedStep);
-			if (realTime)
-				Thread.Sleep(20);
+			// Online, game time keeps in step with the clock, as the start's loop does.
+			if (realTime && Time.time > clock.Elapsed.TotalSeconds)
+				Thread.Sleep(TimeSpan.FromSeconds(Time.time - clock.Elapsed.TotalSeconds));
 		}
 	}
 

@@ -114,6 +114,9 @@ public class JobTests : GameTest
 	public void BackKeyClosesLeavesAndQuits()
 	{
 		Offline();
+		Say("/runsniper");
+		Play("press Scope", "key escape", "wait 0.1");
+		Assert.False(Main.ScopeCam.activeSelf);
 		Play("press OpenShop", "key escape", "wait 0.1");
 		Assert.False(Main.ShopMenu.activeSelf);
 		Play("key escape", "wait 0.1");
@@ -406,10 +409,10 @@ public class JobTests : GameTest
 		Play("wait 5.1");
 		int money = Main.Money;
 		Host.Sounds.Clear();
-		Main.EnterMessage("Admin", "adminactivated /police");
+		Say("adminactivated /police");
 		Assert.Equal(money + 5000, Main.Money);
 		Assert.Contains("police", Host.Sounds);
-		Main.EnterMessage("Admin", "adminactivated /kill " + Main.PlayerName);
+		Say("adminactivated /kill " + Main.PlayerName);
 		Assert.True(Main.mPlayer.Dead);
 	}
 
@@ -434,7 +437,7 @@ public class JobTests : GameTest
 	{
 		Online(3);
 		Say("/fallout");
-		Assert.Contains("You have been registered", Main.ChatBox.text);
+		Assert.Matches("You have been registered, next Fallout is in [1-9] seconds", Main.ChatBox.text);
 		Assert.Equal(-1, Main.derpynation);
 		while (Main.derpynation == -1)
 			Run(0.1f);
