@@ -370,7 +370,8 @@ public class Scene
 			s.AppendLine("Servers: " + string.Join(" ", Main.Servers.Select(g => g.transform.GetChild(0).GetComponent<Text>().text)));
 		s.AppendLine("HP: " + Main.HP);
 		if (Main.mPlayer)
-			s.AppendLine(Main.inCar && Main.mCar ? "in " + Main.mCar.vehicle + " at " + Main.mCar.transform.position : "on foot at " + Main.mPlayer.transform.position);
+			s.AppendLine((Main.inCar ? "in the vehicle" : "on foot at " + Main.mPlayer.transform.position)
+				+ (Main.mCar ? "; " + Main.mCar.vehicle + " at " + Main.mCar.transform.position : ""));
 		s.AppendLine("sounds: " + string.Join(" ", Host.Sounds));
 		Host.Sounds.Clear();
 		return s.ToString();
