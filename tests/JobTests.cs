@@ -432,6 +432,14 @@ public class JobTests : GameTest
 		Assert.True(Main.GameInterface.activeSelf && !Main.mPlayer.Dead);
 	}
 
+	/// <summary>Runs the game until the round starts for the registered player.</summary>
+	void AwaitRound()
+	{
+		int registered = Main.derpynation;
+		for (int i = 0; i < 100 && Main.derpynation == registered; i++)
+			Run(0.1f);
+	}
+
 	[Fact]
 	public void FalloutRoundDropsTilesAndPaysTheLastOne()
 	{
@@ -439,8 +447,7 @@ public class JobTests : GameTest
 		Say("/fallout");
 		Assert.Matches("You have been registered, next Fallout is in [1-9] seconds", Main.ChatBox.text);
 		Assert.Equal(-1, Main.derpynation);
-		while (Main.derpynation == -1)
-			Run(0.1f);
+		AwaitRound();
 		Assert.True(Main.mFallout.gameObject.activeSelf && Main.mPlayer.transform.position.y > 110);
 		int money = Main.Money;
 		Run(3);
@@ -455,8 +462,7 @@ public class JobTests : GameTest
 		Online(3);
 		Play("press Flip");
 		Say("/derpy");
-		while (Main.derpynation == -2)
-			Run(0.1f);
+		AwaitRound();
 		Assert.Equal(2, Main.derpynation);
 		Assert.True(Vector3.Distance(Main.DerpySpawns[0].transform.position, Main.mCar.transform.position) < 1);
 		int money = Main.Money;
@@ -472,8 +478,7 @@ public class JobTests : GameTest
 		Online(5);
 		Play("press Flip");
 		Say("/race");
-		while (Main.derpynation == -3)
-			Run(0.1f);
+		AwaitRound();
 		Assert.Equal(3, Main.derpynation);
 		Vector3 gate = Main.mRaceBlock.transform.position;
 		Assert.True(Vector3.Distance(Main.RaceSpawns[0].transform.position, Main.mCar.transform.position) < 1);
