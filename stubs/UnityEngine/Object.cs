@@ -54,7 +54,8 @@ namespace UnityEngine
 		{
 			GameObject go = new GameObject(src.name, src.transform is RectTransform, false);
 			go.layer = src.layer;
-			go.activeSelf = src.activeSelf;
+			// Inactive while it is filled, so nothing in it wakes before its fields are copied.
+			go.activeSelf = false;
 			go.transform.localPosition = src.transform.localPosition;
 			go.transform.localRotation = src.transform.localRotation;
 			go.transform.localScale = src.transform.localScale;
@@ -64,6 +65,7 @@ namespace UnityEngine
 				map[c] = go.Attach((Component)Activator.CreateInstance(c.GetType(), true), false);
 			foreach (Transform child in src.transform.children)
 				CopyTree(child.gameObject, map).transform.SetParent(go.transform, false);
+			go.activeSelf = src.activeSelf;
 			return go;
 		}
 
