@@ -106,6 +106,8 @@ namespace UnityEngine
 		internal static void Step(float dt)
 		{
 			Collider[] all = Colliders();
+			// Each collider's body, looked up once a step rather than for every pair.
+			Dictionary<Collider, Rigidbody> body = all.ToDictionary(c => c, c => c.attachedRigidbody);
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
 			foreach (Rigidbody rb in Host.components.OfType<Rigidbody>().Where(r => r && r.gameObject.activeInHierarchy).ToArray())
 			{
@@ -118,8 +120,8 @@ namespace UnityEngine
 				rb.angularVelocity = (rb.angularVelocity + t / rb.mass * dt) * Mathf.Clamp01(1 - rb.angularDrag * dt);
 				rb.transform.position += rb.velocity * dt;
 				rb.transform.rotation = Quaternion.AngleAxis(rb.angularVelocity.magnitude * dt * Mathf.Rad2Deg, rb.angularVelocity) * rb.transform.rotation;
-				foreach (Collider c in all.Where(c => c.attachedRigidbody == rb && !c.isTrigger))
-					foreach (Collider o in all.Where(o => o.attachedRigidbody != rb))
+				foreach (Collider c in all.Where(c => body[c] == rb && !c.isTrigger))
+					foreach (Collider o in all.Where(o => body[o] != rb))
 						Contact(rb, c, o, now);
 			}
 			touching.Clear();
