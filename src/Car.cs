@@ -346,14 +346,14 @@ public class Car : MonoBehaviour
 		if (WheelStatus [2] || WheelStatus [3]) {
 			Head = Nor;
 			// Clamped so the steering curve is sampled in 0..1.
-			curSpeed = Mathf.Clamp (curSpeed, 0, MaxVelocity);
+			float steerSpeed = Mathf.Clamp (curSpeed, 0, MaxVelocity);
 			float d = Vector3.Dot (mRigidbody.velocity, transform.forward);
 			// Steering is inverted when rolling backwards, like a real car.
 			if (d > 0)
-				mRigidbody.AddTorque (cSteer.Evaluate (curSpeed / MaxVelocity) * LerpedInputAxis.x * Torque *
+				mRigidbody.AddTorque (cSteer.Evaluate (steerSpeed / MaxVelocity) * LerpedInputAxis.x * Torque *
                     Head * mRigidbody.mass);
 			else
-				mRigidbody.AddTorque (cSteer.Evaluate (curSpeed / MaxVelocity) * -LerpedInputAxis.x * Torque *
+				mRigidbody.AddTorque (cSteer.Evaluate (steerSpeed / MaxVelocity) * -LerpedInputAxis.x * Torque *
                     Head * mRigidbody.mass);
 		}
 
