@@ -190,7 +190,7 @@ public class Main : MonoBehaviour
             StopFire();
         }
         mFallout.gameObject.SetActive(true);
-        int a = UnityEngine.Random.Range(0, FalloutSpawns.Length - 1);
+        int a = UnityEngine.Random.Range(0, FalloutSpawns.Length);
         mPlayer.transform.position = FalloutSpawns[a].transform.position;
         mPlayer.transform.forward = FalloutSpawns[a].transform.forward;
     }
@@ -400,7 +400,7 @@ public class Main : MonoBehaviour
         Chat[0] = Chat[1];
         Chat[1] = Chat[2];
         Chat[2] = Chat[3];
-        Chat[3] = ColorTags[UnityEngine.Random.Range(0, 4)] + PlayerName + ": " + ColorEnder + Message;
+        Chat[3] = ColorTags[UnityEngine.Random.Range(0, ColorTags.Length)] + PlayerName + ": " + ColorEnder + Message;
         ChatBox.text = Chat[0] + "\n" + Chat[1] + "\n" + Chat[2] + "\n" + Chat[3];
         if (Message.Contains("/police") || Message.Contains("/Police"))
         {
@@ -1092,7 +1092,7 @@ public class Main : MonoBehaviour
             if (mCar.transform.position.y < 0f)
             {
                 mPlayer.transform.parent = null;
-                Destroy(mCar);
+                Destroy(mCar.gameObject);
             }
         }
         inCar = false;
@@ -1539,7 +1539,7 @@ public class Main : MonoBehaviour
         WeaponHolder.gameObject.SetActive(false);
         if (ShopCategory == 0)
         {
-            if (Money > ShopCarsPrice[ShopItem])
+            if (Money >= ShopCarsPrice[ShopItem])
             {
                 mPlayer.transform.parent = null;
                 Vector3 a = new Vector3();
@@ -1594,7 +1594,7 @@ public class Main : MonoBehaviour
         }
         else if (ShopCategory == 1)
         {
-            if (Money > ShopBikesPrice[ShopItem])
+            if (Money >= ShopBikesPrice[ShopItem])
             {
                 mPlayer.transform.parent = null;
                 Vector3 d = new Vector3();
@@ -1630,7 +1630,7 @@ public class Main : MonoBehaviour
         }
         else if (ShopCategory == 2)
         {
-            if (Money > ShopPlanesPrice[ShopItem])
+            if (Money >= ShopPlanesPrice[ShopItem])
             {
                 mPlayer.transform.parent = null;
                 Vector3 g = new Vector3();
@@ -1667,7 +1667,7 @@ public class Main : MonoBehaviour
         }
         else if (ShopCategory == 3)
         {
-            if (Money > ShopWeaponsPrice[ShopItem])
+            if (Money >= ShopWeaponsPrice[ShopItem])
             {
                 DecreaseMoney(ShopWeaponsPrice[ShopItem]);
                 mPlayer.SetWeapon(Instantiate(Weapons[ShopItem]), ShopItem);

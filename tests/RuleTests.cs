@@ -80,10 +80,10 @@ public class RuleTests : GameTest
 	public void ShopBeepsWithoutEnoughMoneyAndClampsItems()
 	{
 		Offline();
-		Main.Money = 1000;
+		Main.Money = 999;
 		Host.Sounds.Clear();
 		Play("press OpenShop", "press OnShopBuy", "press OnShopCategory 3", "press OnShopBuy");
-		Assert.Equal(1000, Main.Money);
+		Assert.Equal(999, Main.Money);
 		Assert.False(Main.mCar || Main.mPlayer.hasWeapon);
 		Assert.Equal(2, Host.Sounds.FindAll(s => s == "beep").Count);
 		Assert.True(Main.WeaponHolder.gameObject.activeSelf);
