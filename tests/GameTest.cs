@@ -81,6 +81,12 @@ public class GameTest : IDisposable
 		return output.ToString();
 	}
 
+	protected void Buy(int category, int item)
+	{
+		Main.Money = 100000;
+		Play("press OpenShop", "press OnShopCategory " + category, "press OnShopNext " + item, "press OnShopBuy", "wait 0.1");
+	}
+
 	protected void Say(string text) => Play("press EnterChat", "type " + text, "wait 0.1");
 
 	protected void Run(float seconds)

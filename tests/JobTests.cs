@@ -207,12 +207,6 @@ public class JobTests : GameTest
 		Assert.True(Main.mPlayer.gameObject.activeSelf);
 	}
 
-	void Buy(int category, int item)
-	{
-		Main.Money = 100000;
-		Play("press OpenShop", "press OnShopCategory " + category, "press OnShopNext " + item, "press OnShopBuy", "wait 0.1");
-	}
-
 	[Fact]
 	public void BikeCarriesTheRiderOnTheSeat()
 	{

@@ -150,8 +150,7 @@ public class RuleTests : GameTest
 	public void JoiningDerpyOrRaceNeedsACarAndAFreeSpawn()
 	{
 		Offline();
-		Main.Money = 100000;
-		Play("press OpenShop", "press OnShopCategory 1", "press OnShopBuy");
+		Buy(1, 0);
 		foreach (Action<int> join in new Action<int>[] { Main.JoinDerpy, Main.JoinRigpy })
 		{
 			Main.derpynation = -2;
