@@ -106,8 +106,9 @@ namespace UnityEngine
 		internal static void Step(float dt)
 		{
 			Collider[] all = Colliders();
-			// Each collider's body, looked up once a step rather than for every pair.
+			// Each collider's body, and each body's solid colliders, looked up once a step.
 			Dictionary<Collider, Rigidbody> body = all.ToDictionary(c => c, c => c.attachedRigidbody);
+			ILookup<Rigidbody, Collider> solids = all.Where(c => !c.isTrigger && body[c]).ToLookup(c => body[c]);
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
 			foreach (Rigidbody rb in Host.components.OfType<Rigidbody>().Where(r => r && r.gameObject.activeInHierarchy).ToArray())
 			{
@@ -120,7 +121,7 @@ namespace UnityEngine
 				rb.angularVelocity = (rb.angularVelocity + t / rb.mass * dt) * Mathf.Clamp01(1 - rb.angularDrag * dt);
 				rb.transform.position += rb.velocity * dt;
 				rb.transform.rotation = Quaternion.AngleAxis(rb.angularVelocity.magnitude * dt * Mathf.Rad2Deg, rb.angularVelocity) * rb.transform.rotation;
-				foreach (Collider c in all.Where(c => body[c] == rb && !c.isTrigger))
+				foreach (Collider c in solids[rb])
 					foreach (Collider o in all.Where(o => body[o] != rb))
 						Contact(rb, c, o, now);
 			}
