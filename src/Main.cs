@@ -147,7 +147,7 @@ public class Main : MonoBehaviour
     public int jumpHeight = 1;
     private Vehicle.VehicleType lastVehicleType = Vehicle.VehicleType.Car;
     private float tParam = 1f;
-    public Vector2 InputAxis = default(Vector2);
+    public Vector2 InputAxis;
     public bool first = true;
 
     public void OnColorSelect(int SelectedColorType)
@@ -190,9 +190,9 @@ public class Main : MonoBehaviour
             StopFire();
         }
         mFallout.gameObject.SetActive(true);
-        int a = UnityEngine.Random.Range(0, FalloutSpawns.Length);
-        mPlayer.transform.position = FalloutSpawns[a].transform.position;
-        mPlayer.transform.forward = FalloutSpawns[a].transform.forward;
+        int spawn = UnityEngine.Random.Range(0, FalloutSpawns.Length);
+        mPlayer.transform.position = FalloutSpawns[spawn].transform.position;
+        mPlayer.transform.forward = FalloutSpawns[spawn].transform.forward;
     }
 
     public void JoinDerpy(int Spawn)
@@ -249,19 +249,19 @@ public class Main : MonoBehaviour
 
     void Start()
     {
-        for (int a = 1; a < mColors.Length; a++)
+        for (int i = 1; i < mColors.Length; i++)
         {
-            GameObject c = Instantiate(FirstColor);
-            c.transform.SetParent(FirstColor.transform.parent, false);
-            RectTransform d = FirstColor.GetComponent<RectTransform>();
-            RectTransform e = c.GetComponent<RectTransform>();
-            e.position = new Vector3(d.position.x, d.position.y - 0.13f * a * Screen.height, d.position.z);
-            e.localScale = d.localScale;
-            UnityEngine.UI.Button i = c.GetComponent<UnityEngine.UI.Button>();
-            UnityEngine.UI.Image m = c.GetComponent<UnityEngine.UI.Image>();
-            m.color = mColors[a];
-            int tempI = a;
-            i.onClick.AddListener(() => { OnColorPick(tempI); });
+            GameObject colorButton = Instantiate(FirstColor);
+            colorButton.transform.SetParent(FirstColor.transform.parent, false);
+            RectTransform firstRect = FirstColor.GetComponent<RectTransform>();
+            RectTransform rect = colorButton.GetComponent<RectTransform>();
+            rect.position = new Vector3(firstRect.position.x, firstRect.position.y - 0.13f * i * Screen.height, firstRect.position.z);
+            rect.localScale = firstRect.localScale;
+            UnityEngine.UI.Button button = colorButton.GetComponent<UnityEngine.UI.Button>();
+            UnityEngine.UI.Image image = colorButton.GetComponent<UnityEngine.UI.Image>();
+            image.color = mColors[i];
+            int color = i;
+            button.onClick.AddListener(() => { OnColorPick(color); });
         }
         Advertisement.Initialize("YOUR_UNITY_ADS_GAME_ID", false);
         Chat[2] = Chat[3] = string.Empty;
@@ -332,8 +332,8 @@ public class Main : MonoBehaviour
         }
         else if (mCar == null)
         {
-            Transform a = Instantiate(Vehicles[VehicleID]);
-            mCar = a.gameObject.GetComponent<Vehicle>();
+            Transform vehicle = Instantiate(Vehicles[VehicleID]);
+            mCar = vehicle.gameObject.GetComponent<Vehicle>();
             if (mCar.mCar != null)
             {
                 if (mCar.mCar.Colors == 1 && PermaColor1 != -1)
@@ -352,8 +352,8 @@ public class Main : MonoBehaviour
                     }
                 }
             }
-            a.position = mPlayer.transform.position;
-            a.transform.forward = mPlayer.transform.forward;
+            vehicle.position = mPlayer.transform.position;
+            vehicle.transform.forward = mPlayer.transform.forward;
             inCar = false;
             EnterVehicle();
             CloseShop();
@@ -374,9 +374,9 @@ public class Main : MonoBehaviour
     {
         if (mCar != null)
         {
-            Vector3 a = mCar.transform.forward;
-            a.y = 0f;
-            mCar.transform.forward = a.normalized;
+            Vector3 forward = mCar.transform.forward;
+            forward.y = 0f;
+            mCar.transform.forward = forward.normalized;
             mCar.mRigidbody.velocity = Vector3.zero;
             mCar.mRigidbody.angularVelocity = Vector3.zero;
         }
@@ -630,20 +630,20 @@ public class Main : MonoBehaviour
             if (!ChatText.Equals(string.Empty))
             {
                 ChatInt++;
-                string c = ChatText.Replace(":", string.Empty);
-                c = c.Replace(";", string.Empty);
-                c = c.Replace("Mom", string.Empty);
-                c = c.Replace("mom", string.Empty);
-                c = c.Replace("fuck", string.Empty);
-                c = c.Replace("Fuck", string.Empty);
-                c = c.Replace("bitch", string.Empty);
-                c = c.Replace("Bitch", string.Empty);
-                c = c.Replace("whore", string.Empty);
-                c = c.Replace("Whore", string.Empty);
-                c = c.Replace("shit", string.Empty);
-                c = c.Replace("Shit", string.Empty);
-                c = c.Replace("\\", string.Empty);
-                ChatText = c;
+                string message = ChatText.Replace(":", string.Empty);
+                message = message.Replace(";", string.Empty);
+                message = message.Replace("Mom", string.Empty);
+                message = message.Replace("mom", string.Empty);
+                message = message.Replace("fuck", string.Empty);
+                message = message.Replace("Fuck", string.Empty);
+                message = message.Replace("bitch", string.Empty);
+                message = message.Replace("Bitch", string.Empty);
+                message = message.Replace("whore", string.Empty);
+                message = message.Replace("Whore", string.Empty);
+                message = message.Replace("shit", string.Empty);
+                message = message.Replace("Shit", string.Empty);
+                message = message.Replace("\\", string.Empty);
+                ChatText = message;
                 EnterMessage(PlayerName, ChatText);
                 StartCoroutine(RemoveChat(ChatInt));
             }
@@ -656,7 +656,7 @@ public class Main : MonoBehaviour
         if (tParam < 1f)
         {
             tParam += Time.deltaTime * 0.3f;
-            MoneyF = Mathf.Lerp(MoneyFake, (float)Money, tParam);
+            MoneyF = Mathf.Lerp(MoneyFake, Money, tParam);
         }
         else if (CountingMoney)
         {
@@ -677,9 +677,9 @@ public class Main : MonoBehaviour
                 ScopeCam.transform.position = mPlayer.transform.position + Vector3.up * 0.4f;
                 ScopeCam.transform.Rotate(new Vector3(JoyStick.InputAxis.y * -15f * Time.deltaTime, JoyStick.InputAxis.x * 15f * Time.deltaTime, 0f));
                 mPlayer.SniperDirection = ScopeCam.transform.forward;
-                Vector3 e = ScopeCam.transform.forward;
-                e.y = 0f;
-                mPlayer.transform.forward = e;
+                Vector3 forward = ScopeCam.transform.forward;
+                forward.y = 0f;
+                mPlayer.transform.forward = forward;
             }
             else
             {
@@ -698,9 +698,9 @@ public class Main : MonoBehaviour
                 {
                     EnterVehicleButton.SetActive(false);
                 }
-                Vector3 f = transform.TransformDirection(new Vector3(JoyStick.InputAxis.x, 0f, JoyStick.InputAxis.y));
-                f.y = 0f;
-                mPlayer.Dir = f.normalized * JoyStick.InputAxis.magnitude;
+                Vector3 dir = transform.TransformDirection(new Vector3(JoyStick.InputAxis.x, 0f, JoyStick.InputAxis.y));
+                dir.y = 0f;
+                mPlayer.Dir = dir.normalized * JoyStick.InputAxis.magnitude;
                 mPlayer.InputAxis = JoyStick.InputAxis;
                 if (mPlayer.hasWeapon)
                 {
@@ -738,9 +738,9 @@ public class Main : MonoBehaviour
                 isGrounded = true;
             }
         }
-        for (int h = 0; h < Moneys.Length; h++)
+        for (int i = 0; i < Moneys.Length; i++)
         {
-            Moneys[h].text = MoneyLerp;
+            Moneys[i].text = MoneyLerp;
         }
         if (mPlayer != null && !inCar)
         {
@@ -791,12 +791,12 @@ public class Main : MonoBehaviour
         transform.forward = SpawnCam.transform.forward;
         Menu.SetActive(false);
         Choose.SetActive(true);
-        Transform a = Instantiate(Characters[CharacterID], ChoosePoint.transform.position, ChoosePoint.transform.rotation);
+        Transform character = Instantiate(Characters[CharacterID], ChoosePoint.transform.position, ChoosePoint.transform.rotation);
         if (mPlayer != null)
         {
             Destroy(mPlayer.gameObject);
         }
-        mPlayer = a.gameObject.GetComponent<Player>();
+        mPlayer = character.gameObject.GetComponent<Player>();
     }
 
     public void ChooseDir(int Dir)
@@ -805,8 +805,8 @@ public class Main : MonoBehaviour
         CharacterID += Dir;
         CharacterID = Mathf.Clamp(CharacterID, 0, Characters.Length - 1);
         Destroy(mPlayer.gameObject);
-        Transform a = Instantiate(Characters[CharacterID], ChoosePoint.transform.position, ChoosePoint.transform.rotation);
-        mPlayer = a.gameObject.GetComponent<Player>();
+        Transform character = Instantiate(Characters[CharacterID], ChoosePoint.transform.position, ChoosePoint.transform.rotation);
+        mPlayer = character.gameObject.GetComponent<Player>();
     }
 
     public void FinalizeSpawn()
@@ -873,9 +873,9 @@ public class Main : MonoBehaviour
 
     public void OnSlider()
     {
-        float a = slider.value;
-        a = Mathf.Clamp(a, 0.123f, 0.944f);
-        slider.value = a;
+        float value = slider.value;
+        value = Mathf.Clamp(value, 0.123f, 0.944f);
+        slider.value = value;
         if (mCar != null)
         {
             if (slider.value < 0.279f)
@@ -884,7 +884,7 @@ public class Main : MonoBehaviour
             }
             else
             {
-                mCar.SetInputAxis(new Vector2(0f, a / 0.944f));
+                mCar.SetInputAxis(new Vector2(0f, value / 0.944f));
             }
         }
     }
@@ -929,14 +929,14 @@ public class Main : MonoBehaviour
                 {
                     lastVehicleType = Vehicle.VehicleType.Bike;
                     mPlayer.ikActive = true;
-                    Bike a = mCar.GetComponent<Bike>();
-                    mPlayer.transform.position = a.Seat.transform.position;
-                    mPlayer.transform.rotation = a.Seat.transform.rotation;
+                    Bike bike = mCar.GetComponent<Bike>();
+                    mPlayer.transform.position = bike.Seat.transform.position;
+                    mPlayer.transform.rotation = bike.Seat.transform.rotation;
                     mPlayer.gameObject.SetActive(true);
-                    mPlayer.mBike = a;
+                    mPlayer.mBike = bike;
                     mPlayer.GetComponent<CapsuleCollider>().enabled = false;
                     mPlayer.GetComponent<Rigidbody>().isKinematic = true;
-                    mPlayer.transform.parent = a.transform;
+                    mPlayer.transform.parent = bike.transform;
                 }
             }
             else
@@ -995,10 +995,10 @@ public class Main : MonoBehaviour
             ScopeCam.transform.GetChild(0).GetComponent<Camera>().enabled = true;
             GetComponent<Camera>().enabled = false;
             ScopeCam.transform.position = mPlayer.transform.position + mPlayer.transform.forward * 0.2f + Vector3.up * 0.4f;
-            Vector3 a = transform.forward;
-            a.y = 0f;
-            a.Normalize();
-            mPlayer.transform.forward = a;
+            Vector3 forward = transform.forward;
+            forward.y = 0f;
+            forward.Normalize();
+            mPlayer.transform.forward = forward;
             ScopeCam.transform.forward = Quaternion.AngleAxis(-15f, transform.right) * transform.forward;
             Shop.SetActive(false);
             FootControlls.SetActive(false);
@@ -1041,11 +1041,11 @@ public class Main : MonoBehaviour
     {
         GameInterface.SetActive(true);
         Menu.SetActive(false);
-        int a = UnityEngine.Random.Range(0, SpawnPoints.Length);
-        Transform b = Instantiate(Characters[CharacterID], SpawnPoints[a].position, SpawnPoints[a].rotation);
-        mFollow.Retarget(b);
+        int spawn = UnityEngine.Random.Range(0, SpawnPoints.Length);
+        Transform character = Instantiate(Characters[CharacterID], SpawnPoints[spawn].position, SpawnPoints[spawn].rotation);
+        mFollow.Retarget(character);
         mFollow.enabled = true;
-        mPlayer = b.gameObject.GetComponent<Player>();
+        mPlayer = character.gameObject.GetComponent<Player>();
         mPlayer.GetComponent<Rigidbody>().interpolation = RigidbodyInterpolation.Interpolate;
         mPlayer.GetComponent<Rigidbody>().collisionDetectionMode = CollisionDetectionMode.Continuous;
         if (FirstLoad)
@@ -1055,10 +1055,10 @@ public class Main : MonoBehaviour
         }
         else
         {
-            int c = DateTime.Today.Day;
-            if (c != PlayerPrefs.GetInt("LastDay"))
+            int day = DateTime.Today.Day;
+            if (day != PlayerPrefs.GetInt("LastDay"))
             {
-                PlayerPrefs.SetInt("LastDay", c);
+                PlayerPrefs.SetInt("LastDay", day);
                 PlayerPrefs.Save();
                 AddMoney(5000);
             }
@@ -1086,7 +1086,7 @@ public class Main : MonoBehaviour
         mFollow.enabled = true;
         mPlayer.ikActive = false;
         mPlayer.Dead = false;
-        int a = UnityEngine.Random.Range(0, SpawnPoints.Length);
+        int spawn = UnityEngine.Random.Range(0, SpawnPoints.Length);
         if (mCar != null)
         {
             if (mCar.transform.position.y < 0f)
@@ -1097,8 +1097,8 @@ public class Main : MonoBehaviour
         }
         inCar = false;
         mPlayer.gameObject.SetActive(true);
-        mPlayer.transform.position = SpawnPoints[a].position;
-        mPlayer.transform.rotation = SpawnPoints[a].rotation;
+        mPlayer.transform.position = SpawnPoints[spawn].position;
+        mPlayer.transform.rotation = SpawnPoints[spawn].rotation;
         mPlayer.Alive();
         StartCoroutine(DisableGodMode(5));
         GodMode = true;
@@ -1107,7 +1107,7 @@ public class Main : MonoBehaviour
 
     IEnumerator DisableGodMode(int Delay)
     {
-        yield return new WaitForSeconds((float)Delay);
+        yield return new WaitForSeconds(Delay);
         GodMode = false;
         yield return null;
     }
@@ -1194,20 +1194,20 @@ public class Main : MonoBehaviour
 
     public void OnNameChange()
     {
-        string a = Field.text.Replace(":", string.Empty);
-        a = a.Replace(";", string.Empty);
-        a = a.Replace("Mom", string.Empty);
-        a = a.Replace("mom", string.Empty);
-        a = a.Replace("fuck", string.Empty);
-        a = a.Replace("Fuck", string.Empty);
-        a = a.Replace("bitch", string.Empty);
-        a = a.Replace("Bitch", string.Empty);
-        a = a.Replace("whore", string.Empty);
-        a = a.Replace("Whore", string.Empty);
-        a = a.Replace("Shit", string.Empty);
-        a = a.Replace("shit", string.Empty);
-        a = a.Replace("\\", string.Empty);
-        Field.text = a;
+        string playerName = Field.text.Replace(":", string.Empty);
+        playerName = playerName.Replace(";", string.Empty);
+        playerName = playerName.Replace("Mom", string.Empty);
+        playerName = playerName.Replace("mom", string.Empty);
+        playerName = playerName.Replace("fuck", string.Empty);
+        playerName = playerName.Replace("Fuck", string.Empty);
+        playerName = playerName.Replace("bitch", string.Empty);
+        playerName = playerName.Replace("Bitch", string.Empty);
+        playerName = playerName.Replace("whore", string.Empty);
+        playerName = playerName.Replace("Whore", string.Empty);
+        playerName = playerName.Replace("Shit", string.Empty);
+        playerName = playerName.Replace("shit", string.Empty);
+        playerName = playerName.Replace("\\", string.Empty);
+        Field.text = playerName;
         PlayerName = Field.text;
         bane.text = PlayerName;
         PlayerPrefs.SetString("PlayerName", PlayerName);
@@ -1353,13 +1353,13 @@ public class Main : MonoBehaviour
         CurrentShopItem.rotation = CarHolder.rotation;
         ShopPrice.text = "Price: " + ShopCarsPrice[0];
         CurrentShopItem.localPosition = Vector3.zero;
-        BetterRotate a = CurrentShopItem.gameObject.AddComponent<BetterRotate>();
+        BetterRotate rotate = CurrentShopItem.gameObject.AddComponent<BetterRotate>();
         ShopCar.enabled = false;
         CurrentShopItem.GetComponent<Rigidbody>().isKinematic = true;
-        a.Torque = new Vector3(0f, 1f, 0f);
+        rotate.Torque = new Vector3(0f, 1f, 0f);
         RewardButton.SetActive(false);
-        PlacementState b = Advertisement.GetPlacementState("rewardedVideo");
-        if (b == PlacementState.Ready || b == PlacementState.Waiting)
+        PlacementState state = Advertisement.GetPlacementState("rewardedVideo");
+        if (state == PlacementState.Ready || state == PlacementState.Waiting)
         {
             RewardButton.SetActive(true);
         }
@@ -1399,11 +1399,11 @@ public class Main : MonoBehaviour
             CurrentShopItem.localRotation = Quaternion.identity;
             CurrentShopItem.localScale = Vector3.one;
             CurrentShopItem.localPosition = Vector3.zero;
-            BetterRotate a = CurrentShopItem.gameObject.AddComponent<BetterRotate>();
+            BetterRotate rotate = CurrentShopItem.gameObject.AddComponent<BetterRotate>();
             ShopCar.enabled = false;
             ShopPrice.text = "Price: " + ShopCarsPrice[0];
             CurrentShopItem.GetComponent<Rigidbody>().isKinematic = true;
-            a.Torque = new Vector3(0f, 1f, 0f);
+            rotate.Torque = new Vector3(0f, 1f, 0f);
             if (ShopCar.Colors == 1)
             {
                 mColor11.SetActive(true);
@@ -1422,8 +1422,8 @@ public class Main : MonoBehaviour
             CurrentShopItem.localScale = Vector3.one;
             CurrentShopItem.localPosition = Vector3.zero;
             ShopPrice.text = "Price: " + ShopBikesPrice[0];
-            BetterRotate b = CurrentShopItem.GetChild(0).gameObject.AddComponent<BetterRotate>();
-            b.Torque = new Vector3(0f, 0f, 1f);
+            BetterRotate rotate = CurrentShopItem.GetChild(0).gameObject.AddComponent<BetterRotate>();
+            rotate.Torque = new Vector3(0f, 0f, 1f);
         }
         else if (ShopCategory == 2)
         {
@@ -1433,8 +1433,8 @@ public class Main : MonoBehaviour
             ShopPrice.text = "Price: " + ShopPlanesPrice[0];
             CurrentShopItem.localScale = Vector3.one;
             CurrentShopItem.localPosition = Vector3.zero;
-            BetterRotate c = CurrentShopItem.GetChild(0).gameObject.AddComponent<BetterRotate>();
-            c.Torque = new Vector3(0f, 1f, 0f);
+            BetterRotate rotate = CurrentShopItem.GetChild(0).gameObject.AddComponent<BetterRotate>();
+            rotate.Torque = new Vector3(0f, 1f, 0f);
         }
         else if (ShopCategory == 3)
         {
@@ -1445,8 +1445,8 @@ public class Main : MonoBehaviour
             CurrentShopItem.localScale = Vector3.one;
             ShopPrice.text = "Price: " + ShopWeaponsPrice[0];
             CurrentShopItem.localPosition = Vector3.zero;
-            BetterRotate d = CurrentShopItem.GetChild(0).gameObject.AddComponent<BetterRotate>();
-            d.Torque = new Vector3(0f, 0f, 1f);
+            BetterRotate rotate = CurrentShopItem.GetChild(0).gameObject.AddComponent<BetterRotate>();
+            rotate.Torque = new Vector3(0f, 0f, 1f);
         }
     }
 
@@ -1472,10 +1472,10 @@ public class Main : MonoBehaviour
             ShopPrice.text = "Price: " + ShopCarsPrice[ShopItem];
             CurrentShopItem.localScale = Vector3.one;
             CurrentShopItem.localPosition = Vector3.zero;
-            BetterRotate a = CurrentShopItem.gameObject.AddComponent<BetterRotate>();
+            BetterRotate rotate = CurrentShopItem.gameObject.AddComponent<BetterRotate>();
             ShopCar.enabled = false;
             CurrentShopItem.GetComponent<Rigidbody>().isKinematic = true;
-            a.Torque = new Vector3(0f, 1f, 0f);
+            rotate.Torque = new Vector3(0f, 1f, 0f);
             if (ShopCar.Colors == 1)
             {
                 mColor11.SetActive(true);
@@ -1495,8 +1495,8 @@ public class Main : MonoBehaviour
             ShopPrice.text = "Price: " + ShopBikesPrice[ShopItem];
             CurrentShopItem.localScale = Vector3.one;
             CurrentShopItem.localPosition = Vector3.zero;
-            BetterRotate b = CurrentShopItem.GetChild(0).gameObject.AddComponent<BetterRotate>();
-            b.Torque = new Vector3(0f, 0f, 1f);
+            BetterRotate rotate = CurrentShopItem.GetChild(0).gameObject.AddComponent<BetterRotate>();
+            rotate.Torque = new Vector3(0f, 0f, 1f);
         }
         else if (ShopCategory == 2)
         {
@@ -1507,8 +1507,8 @@ public class Main : MonoBehaviour
             CurrentShopItem.localScale = Vector3.one;
             CurrentShopItem.localPosition = Vector3.zero;
             ShopPrice.text = "Price: " + ShopPlanesPrice[ShopItem];
-            BetterRotate c = CurrentShopItem.GetChild(0).gameObject.AddComponent<BetterRotate>();
-            c.Torque = new Vector3(0f, 1f, 0f);
+            BetterRotate rotate = CurrentShopItem.GetChild(0).gameObject.AddComponent<BetterRotate>();
+            rotate.Torque = new Vector3(0f, 1f, 0f);
         }
         else if (ShopCategory == 3)
         {
@@ -1520,8 +1520,8 @@ public class Main : MonoBehaviour
             CurrentShopItem.localScale = Vector3.one;
             ShopPrice.text = "Price: " + ShopWeaponsPrice[ShopItem];
             CurrentShopItem.localPosition = Vector3.zero;
-            BetterRotate d = CurrentShopItem.GetChild(0).gameObject.AddComponent<BetterRotate>();
-            d.Torque = new Vector3(0f, 0f, 1f);
+            BetterRotate rotate = CurrentShopItem.GetChild(0).gameObject.AddComponent<BetterRotate>();
+            rotate.Torque = new Vector3(0f, 0f, 1f);
         }
     }
 
@@ -1542,26 +1542,26 @@ public class Main : MonoBehaviour
             if (Money >= ShopCarsPrice[ShopItem])
             {
                 mPlayer.transform.parent = null;
-                Vector3 a = new Vector3();
-                Vector3 b = new Vector3();
+                Vector3 position = new Vector3();
+                Vector3 angles = new Vector3();
                 if (mCar != null)
                 {
-                    a = mCar.transform.position;
-                    b = mCar.transform.eulerAngles;
+                    position = mCar.transform.position;
+                    angles = mCar.transform.eulerAngles;
                     Destroy(mCar.gameObject);
                 }
                 VehicleID = ShopItem;
                 DecreaseMoney(ShopCarsPrice[ShopItem]);
-                Transform c = Instantiate(Vehicles[ShopItem]);
-                mCar = c.gameObject.GetComponent<Vehicle>();
-                c.position = a == Vector3.zero || !inCar ? mPlayer.transform.position : a;
-                if (b == Vector3.zero || !inCar)
+                Transform vehicle = Instantiate(Vehicles[ShopItem]);
+                mCar = vehicle.gameObject.GetComponent<Vehicle>();
+                vehicle.position = position == Vector3.zero || !inCar ? mPlayer.transform.position : position;
+                if (angles == Vector3.zero || !inCar)
                 {
-                    c.transform.forward = mPlayer.transform.forward;
+                    vehicle.transform.forward = mPlayer.transform.forward;
                 }
                 else
                 {
-                    c.transform.eulerAngles = b;
+                    vehicle.transform.eulerAngles = angles;
                 }
                 if (mCar.mCar != null)
                 {
@@ -1597,27 +1597,27 @@ public class Main : MonoBehaviour
             if (Money >= ShopBikesPrice[ShopItem])
             {
                 mPlayer.transform.parent = null;
-                Vector3 d = new Vector3();
-                Vector3 e = new Vector3();
+                Vector3 position = new Vector3();
+                Vector3 angles = new Vector3();
                 if (mCar != null)
                 {
-                    d = mCar.transform.position;
-                    e = mCar.transform.eulerAngles;
+                    position = mCar.transform.position;
+                    angles = mCar.transform.eulerAngles;
                     Destroy(mCar.gameObject);
                 }
                 VehicleID = ShopItem;
                 DecreaseMoney(ShopBikesPrice[ShopItem]);
-                Transform f = Instantiate(Vehicles[ShopItem + 14]);
+                Transform vehicle = Instantiate(Vehicles[ShopItem + 14]);
                 VehicleID = ShopItem + 14;
-                mCar = f.gameObject.GetComponent<Vehicle>();
-                f.position = d == Vector3.zero || !inCar ? mPlayer.transform.position : d;
-                if (e == Vector3.zero || !inCar)
+                mCar = vehicle.gameObject.GetComponent<Vehicle>();
+                vehicle.position = position == Vector3.zero || !inCar ? mPlayer.transform.position : position;
+                if (angles == Vector3.zero || !inCar)
                 {
-                    f.transform.forward = mPlayer.transform.forward;
+                    vehicle.transform.forward = mPlayer.transform.forward;
                 }
                 else
                 {
-                    f.transform.eulerAngles = e;
+                    vehicle.transform.eulerAngles = angles;
                 }
                 inCar = false;
                 EnterVehicle();
@@ -1633,28 +1633,28 @@ public class Main : MonoBehaviour
             if (Money >= ShopPlanesPrice[ShopItem])
             {
                 mPlayer.transform.parent = null;
-                Vector3 g = new Vector3();
-                Vector3 h = new Vector3();
+                Vector3 position = new Vector3();
+                Vector3 angles = new Vector3();
                 if (mCar != null)
                 {
-                    g = mCar.transform.position;
-                    h = mCar.transform.eulerAngles;
+                    position = mCar.transform.position;
+                    angles = mCar.transform.eulerAngles;
                     Destroy(mCar.gameObject);
                 }
                 VehicleID = ShopItem;
                 PGPlane = ShopItem;
                 DecreaseMoney(ShopPlanesPrice[ShopItem]);
-                Transform i = Instantiate(Vehicles[ShopItem + 16]);
+                Transform vehicle = Instantiate(Vehicles[ShopItem + 16]);
                 VehicleID = ShopItem + 16;
-                mCar = i.gameObject.GetComponent<Vehicle>();
-                i.position = g == Vector3.zero || !inCar ? mPlayer.transform.position : g;
-                if (h == Vector3.zero || !inCar)
+                mCar = vehicle.gameObject.GetComponent<Vehicle>();
+                vehicle.position = position == Vector3.zero || !inCar ? mPlayer.transform.position : position;
+                if (angles == Vector3.zero || !inCar)
                 {
-                    i.transform.forward = mPlayer.transform.forward;
+                    vehicle.transform.forward = mPlayer.transform.forward;
                 }
                 else
                 {
-                    i.transform.eulerAngles = h;
+                    vehicle.transform.eulerAngles = angles;
                 }
                 inCar = false;
                 EnterVehicle();
@@ -1687,9 +1687,9 @@ public class Main : MonoBehaviour
         pressButton();
         if (Advertisement.IsReady("rewardedVideo"))
         {
-            ShowOptions a = new ShowOptions();
-            a.resultCallback = new Action<ShowResult>(HandleShowResult);
-            Advertisement.Show("rewardedVideo", a);
+            ShowOptions options = new ShowOptions();
+            options.resultCallback = HandleShowResult;
+            Advertisement.Show("rewardedVideo", options);
         }
     }
 
@@ -1736,12 +1736,11 @@ public class Main : MonoBehaviour
 
     IEnumerator takeScreenshotAndSave()
     {
-        string path = string.Empty;
         yield return new WaitForEndOfFrame();
         Texture2D screenImage = ShareImage;
         byte[] imageBytes = screenImage.EncodeToPNG();
         System.IO.Directory.CreateDirectory(Application.persistentDataPath + "/FreeRoamCity");
-        path = Application.persistentDataPath + "/FreeRoamCity/Share.png";
+        string path = Application.persistentDataPath + "/FreeRoamCity/Share.png";
         System.IO.File.WriteAllBytes(path, imageBytes);
         StartCoroutine(shareScreenshot(path));
     }
@@ -1753,18 +1752,18 @@ public class Main : MonoBehaviour
         Debug.Log(destination);
         if (!Application.isEditor)
         {
-            AndroidJavaClass a = new AndroidJavaClass("android.content.Intent");
-            AndroidJavaObject b = new AndroidJavaObject("android.content.Intent", new object[0]);
-            b.Call<AndroidJavaObject>("setAction", new object[] { a.GetStatic<string>("ACTION_SEND") });
-            AndroidJavaClass c = new AndroidJavaClass("android.net.Uri");
-            AndroidJavaObject d = c.CallStatic<AndroidJavaObject>("parse", new object[] { "file://" + destination });
-            b.Call<AndroidJavaObject>("putExtra", new object[] { a.GetStatic<string>("EXTRA_STREAM"), d });
-            b.Call<AndroidJavaObject>("putExtra", new object[] { a.GetStatic<string>("EXTRA_TEXT"), shareLink });
-            b.Call<AndroidJavaObject>("putExtra", new object[] { a.GetStatic<string>("EXTRA_SUBJECT"), ShareSubject });
-            b.Call<AndroidJavaObject>("setType", new object[] { "image/png" });
-            AndroidJavaClass e = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject f = e.GetStatic<AndroidJavaObject>("currentActivity");
-            f.Call("startActivity", new object[] { b });
+            AndroidJavaClass intentClass = new AndroidJavaClass("android.content.Intent");
+            AndroidJavaObject intent = new AndroidJavaObject("android.content.Intent");
+            intent.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));
+            AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
+            AndroidJavaObject uri = uriClass.CallStatic<AndroidJavaObject>("parse", "file://" + destination);
+            intent.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uri);
+            intent.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), shareLink);
+            intent.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"), ShareSubject);
+            intent.Call<AndroidJavaObject>("setType", "image/png");
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            activity.Call("startActivity", intent);
         }
         yield return null;
     }
