@@ -220,9 +220,8 @@ public class Car : MonoBehaviour
 					mDrift.pitch  = pitchDrift;
 					mDrift.volume = Mathf.Clamp (sLerp, 0, 0.5f);
 					
-					Vector3 Hitpoint = Hit.point;
 					// The returned index is fed back next step so the mark continues as one strip.
-					WheelSkids [i] = Skid.AddSkidMark (Hitpoint, Hit.normal, sLerp, WheelSkids [i]);
+					WheelSkids [i] = Skid.AddSkidMark (Hit.point, Hit.normal, sLerp, WheelSkids [i]);
 				} else if (!hackDrifted)
 					WheelSkids [i] = -1;
 
@@ -247,8 +246,7 @@ public class Car : MonoBehaviour
 		}
 		// With no hits Nor stays zero and normalizes to zero, so Head is zero.
 		Nor.Normalize ();
-		Vector3 Head = new Vector3 ();
-		Head = Vector3.Cross (transform.right, Nor).normalized;
+		Vector3 Head = Vector3.Cross (transform.right, Nor).normalized;
 		// The shadow shows only with all four wheels down; if the centre ray misses it stays as it
 		// was.
 		if (NumHits == 4) {
@@ -382,7 +380,7 @@ public class Car : MonoBehaviour
 
 			for (int c = 0; c < col.contacts.Length; c++) {
 
-                Transform particula = Instantiate(mSpark, col.contacts[c].point, Quaternion.identity) as Transform;
+                Transform particula = Instantiate(mSpark, col.contacts[c].point, Quaternion.identity);
 				particula.transform.forward = -transform.forward;
 			}
 		}
@@ -398,7 +396,7 @@ public class Car : MonoBehaviour
 			mBase.PlayOneShot(mCollision, Mathf.Clamp(impulse/15, 0, 0.8f));
 
 			for (int c = 0; c < col.contacts.Length; c++) {
-				Transform particula = Instantiate(mSpark, col.contacts[c].point, Quaternion.identity) as Transform;
+				Transform particula = Instantiate(mSpark, col.contacts[c].point, Quaternion.identity);
 				particula.transform.forward = -transform.forward;
 			}
 		}
