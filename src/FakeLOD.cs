@@ -11,13 +11,13 @@ public class FakeLOD : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 	}
-	float delay;
+	float lastRun;
 	/// <summary>
 	/// Runs at most once per second to spread the cost.
 	/// </summary>
 	void FixedUpdate(){
-		if(Time.time - delay < 1)return;
-		delay = Time.time;
+		if(Time.time - lastRun < 1)return;
+		lastRun = Time.time;
 		for(int i = 0; i < List.Length; i++)
 		{
 			Transform l = List[i];

@@ -6,14 +6,14 @@ using System.Collections;
 /// </summary>
 public class Fallout : MonoBehaviour {
 
-	Vector3 Beginer = new Vector3();
-	Vector3 Eulers = new Vector3();
+	Vector3 StartPosition = new Vector3();
+	Vector3 StartEulers = new Vector3();
 	bool dead;
 	
 	// Use this for initialization
 	void Start () {
-		Beginer = transform.position;
-		Eulers = transform.eulerAngles;
+		StartPosition = transform.position;
+		StartEulers = transform.eulerAngles;
 	}
 	public void activatenow() {
 		// The dead flag ignores repeat hits while the reset timer runs.
@@ -25,8 +25,8 @@ public class Fallout : MonoBehaviour {
 	}
     private IEnumerator sleep(){
 		yield return new WaitForSeconds(60);
-		transform.position = Beginer;
-		transform.eulerAngles = Eulers;
+		transform.position = StartPosition;
+		transform.eulerAngles = StartEulers;
 		GetComponent<Rigidbody>().isKinematic = true;
 		dead = false;
 		yield return null;

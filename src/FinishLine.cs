@@ -2,7 +2,6 @@ using UnityEngine;
 
 public class FinishLine : MonoBehaviour {
 
-	public FinishLine(){}
 	void OnTriggerEnter (Collider other)
 	{
 		// Checking the collider's parent rigidbody means only the player's car, not other cars,

@@ -13,7 +13,7 @@ public class Follow : MonoBehaviour
 	void Start ()
 	{
 		// Far in the past so Update starts in follow mode, not drag mode.
-		lastTwo = -5000f;
+		lastDrag = -5000f;
 	
 	}
 	public void SetForChar()
@@ -81,8 +81,7 @@ public class Follow : MonoBehaviour
 		R1.transform.position = Target.position + Direction * MaxMaxDistance;
 		oldUp = Vector3.Lerp (oldUp, Target.up * OffsetY, Speed * Time.deltaTime);
 		R2.transform.position = R1.transform.position + oldUp;
-		Quaternion q = Quaternion.identity;
-		q = Quaternion.LookRotation (Target.position - R2.transform.position);
+		Quaternion q = Quaternion.LookRotation (Target.position - R2.transform.position);
 		R2.transform.rotation = Quaternion.Slerp (R2.transform.rotation, q, LerpAngle * Time.deltaTime);
 		transform.position = R2.transform.position;
 		rotation = R2.transform.localEulerAngles;
@@ -96,11 +95,11 @@ public class Follow : MonoBehaviour
 		if (!Target)
 			return;
 		// For one second after the last Drag, the camera holds the dragged direction.
-		if(Time.time - lastTwo > 1)
+		if(Time.time - lastDrag > 1)
 		{
 			// Keeps the pivot at fixed distance while letting it trail the target's old position.
 			R1.transform.position = Target.position + (R1.transform.position-Target.position).normalized*MaxMaxDistance;
-			Quaternion q = Quaternion.identity;
+			Quaternion q;
 			// Airborne the height offset is frozen so the camera doesn't flip with the car.
 			if(Main.isGrounded)
 			{
@@ -126,7 +125,7 @@ public class Follow : MonoBehaviour
 			CenterCamera(-Direction);
 		}
 	}
-	float lastTwo;
+	float lastDrag;
 	bool Dragged = false;
 	public void Drag (Vector3 Drag)
 	{
@@ -136,7 +135,7 @@ public class Follow : MonoBehaviour
 			R1.transform.forward = (Target.position - R1.transform.position).normalized;
 		}
 		Dragged = true;
-		lastTwo = Time.time;
+		lastDrag = Time.time;
 		R1.transform.position = Target.position - R1.transform.forward * MaxMaxDistance;
 		R2.transform.position = R1.transform.position + oldUp;
 		R1.transform.forward = (Target.position-R1.transform.position).normalized;
